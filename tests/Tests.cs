@@ -23,6 +23,13 @@ public class Tests
     }
 
     [Xunit.Fact]
+    public void UnsetAttributesReadEmpty()
+    {
+        var form = (EPiMVC.WebForms.MvcWebForm)System.Activator.CreateInstance(typeof(EPiMVC.WebForms.MvcWebForm), System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic, null, new object[] { null }, null);
+        Xunit.Assert.Equal(string.Empty, form.Method + form.Action + form.ContentType);
+    }
+
+    [Xunit.Fact]
     public void CurrentThrowsBeforeWebForm()
     {
         System.Web.HttpContext.Current = new System.Web.HttpContext(new System.Web.HttpRequest(string.Empty, "http://localhost/", string.Empty), new System.Web.HttpResponse(null));

@@ -59,11 +59,11 @@ namespace EPiMVC.WebForms
         // Attributes to run with form tag
         public System.Collections.Generic.Dictionary<string, object> Attributes { get { return _Attributes; } private set { _Attributes = value; } }
         /// <summary>
-        /// Yields empty when the stored value is null or not a string.
+        /// Yields empty when the value is not set, null or not a string.
         /// </summary>
-        public string Method { get { return this.Attributes["method"] as string ?? string.Empty; } set { this.Attributes["method"] = value; } }
-        public string Action { get { return this.Attributes["action"] as string ?? string.Empty; } set { this.Attributes["action"] = value; } }
-        public string ContentType { get { return this.Attributes["enctype"] as string ?? string.Empty; } set { this.Attributes["enctype"] = value; } }
+        public string Method { get { object value; this.Attributes.TryGetValue("method", out value); return value as string ?? string.Empty; } set { this.Attributes["method"] = value; } }
+        public string Action { get { object value; this.Attributes.TryGetValue("action", out value); return value as string ?? string.Empty; } set { this.Attributes["action"] = value; } }
+        public string ContentType { get { object value; this.Attributes.TryGetValue("enctype", out value); return value as string ?? string.Empty; } set { this.Attributes["enctype"] = value; } }
 
         // Render a control inside the form
         public System.Web.UI.Control RenderControl(string path)
