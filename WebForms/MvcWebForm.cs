@@ -120,12 +120,10 @@ namespace EPiMVC.WebForms
                 throw new System.ArgumentException(EXCEPTION_COULD_NOT_MAP_VALUES, ex);
             }
 
-            System.Reflection.PropertyInfo prop;
             string propValue;
             object propRawValue;
-            foreach (var prop_loopVariable in result.GetType().GetProperties())
+            foreach (var prop in result.GetType().GetProperties())
             {
-                prop = prop_loopVariable;
                 // Write-only properties have no value to emit and are skipped.
                 if (!prop.CanRead)
                 {
